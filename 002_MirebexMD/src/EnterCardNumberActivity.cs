@@ -56,7 +56,10 @@ namespace Mirebex.MD
 			// while this one runs.
 			var response=await GiftCardOperations.GetStatement(txtCardNumber.Text);
 
-			dialog.Hide();
+			// The screen was left while the request ran: its views and windows are gone.
+			if(IsDisposed)
+				return;
+			dialog.Dismiss();
 			
 			if (response.WasSuccessful)
 			{

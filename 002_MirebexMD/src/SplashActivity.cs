@@ -60,6 +60,8 @@ namespace Mirebex.MD
 						alert.SetIcon(17301659);
 
 						alert.SetMessage(init.UpgradeMessage);
+						// Back and outside taps would close the dialog without going on to card entry.
+						alert.SetCancelable(false);
 
 						if(handler == null)
 							handler = new EventHandler<DialogClickEventArgs>(OnUpgradeConfirmed);

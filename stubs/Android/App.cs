@@ -25,7 +25,7 @@ namespace Android.App
 		public bool MainLauncher { get; set; }
 		public bool NoHistory { get; set; }
 		public string Theme { get; set; }
-		public ScreenOrientation ScreenOrientation { get; set; }
+		public ScreenOrientation ScreenOrientation { get; set; } = ScreenOrientation.Unspecified;
 	}
 
 	public class Activity : Context
@@ -67,7 +67,7 @@ namespace Android.App
 	}
 
 	/// <summary>
-	/// Shown over its activity until a button is pressed, Hide, or back when cancelable.
+	/// Shown over its activity until a button is pressed, Dismiss, or back when cancelable.
 	/// </summary>
 	public class Dialog : Java.Lang.Object
 	{
@@ -87,9 +87,14 @@ namespace Android.App
 			Owner.Device.Show(this);
 		}
 
-		public void Hide()
+		public void SetCancelable(bool flag)
 		{
-			Owner.Device.Hide(this);
+			Cancelable = flag;
+		}
+
+		public void Dismiss()
+		{
+			Owner.Device.Dismiss(this);
 		}
 	}
 

@@ -1,6 +1,6 @@
 // Stand-in for the Android device and the system that runs the app on it: the activity stack, one
 // main thread, the network switch, the data folder, and the screen printed as text. Commands, one a
-// line: type ID TEXT, tap ID, key ID search|done, press BUTTON, back, network on|off, quit.
+// line: type ID TEXT, tap ID, key ID search|done, press BUTTON, back, rotate, network on|off, quit.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,6 +10,7 @@ using System.Text;
 using System.Threading;
 using Android.App;
 using Android.Content;
+using Android.Content.PM;
 using Android.Views;
 using Android.Views.InputMethods;
 using Android.Widget;
@@ -89,6 +90,9 @@ namespace Android.Host
 					else if (dialogs.Last().Cancelable)
 						dialogs.RemoveAt(dialogs.Count - 1);
 					return null;
+				case "rotate":
+					Rotate();
+					return null;
 				case "network" when rest == "on" || rest == "off":
 					NetworkOn = rest == "on";
 					return null;
@@ -156,13 +160,28 @@ namespace Android.Host
 			}
 		}
 
+		/// <summary>
+		/// Turns the screen: unless its orientation is fixed, the top activity is destroyed with its
+		/// dialogs and a new one of its type takes its place.
+		/// </summary>
+		void Rotate()
+		{
+			var turned = Top;
+			if (turned?.GetType().GetCustomAttribute<ActivityAttribute>()?.ScreenOrientation != ScreenOrientation.Unspecified)
+				return;
+			activities.Remove(turned);
+			dialogs.RemoveAll(dialog => dialog.Owner == turned);
+			turned.OnDestroy();
+			Start(turned.GetType(), null);
+		}
+
 		internal void Show(Dialog dialog)
 		{
 			if (!dialogs.Contains(dialog))
 				dialogs.Add(dialog);
 		}
 
-		internal void Hide(Dialog dialog)
+		internal void Dismiss(Dialog dialog)
 		{
 			dialogs.Remove(dialog);
 		}

@@ -1,4 +1,7 @@
 using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using Android.Host;
 using Android.Views;
 using Mirebex.BusinessLogic;
@@ -53,6 +56,7 @@ namespace Mirebex.Tests
 			Assert.IsType<SplashActivity>(device.Top);
 			Assert.Contains("[dialog] : Version 1.3 is available. Please upgrade the app.", screen);
 			Assert.Contains("[Ok]", screen);
+			Assert.Contains("[Ok]", device.Execute("back"));
 			device.Execute("press Ok");
 			Assert.IsType<EnterCardNumberActivity>(device.Top);
 			server.Stop();
@@ -97,6 +101,25 @@ namespace Mirebex.Tests
 
 			Assert.Contains("[dialog] Please try again!: Card 123 was not found." + Environment.NewLine + "  [OK]", screen);
 			Assert.Contains("txtCardNumber EditText" + Environment.NewLine, screen);
+		}
+
+		[Fact]
+		public async Task RotatingDuringALookupDropsItsAnswer()
+		{
+			var device = StartOnCardEntry();
+			var slowService = new TcpListener(IPAddress.Loopback, 0);
+			slowService.Start();
+			InitializationController.WebServiceURL = "http://" + slowService.LocalEndpoint + "/";
+			device.Execute("type txtCardNumber 123");
+			var lookup = Task.Run(() => device.Execute("tap imgLoad"));
+			slowService.AcceptTcpClient().Dispose();
+			slowService.Stop();
+
+			var screen = device.Execute("rotate");
+
+			await lookup;
+			Assert.IsType<EnterCardNumberActivity>(device.Top);
+			Assert.DoesNotContain("[dialog]", screen);
 		}
 
 		[Fact]
