@@ -149,10 +149,8 @@ namespace Android.Host
 		internal void Finish(Activity activity)
 		{
 			var wasTop = activity == Top;
-			if (!activities.Remove(activity))
+			if (!Destroy(activity))
 				return;
-			dialogs.RemoveAll(dialog => dialog.Owner == activity);
-			activity.OnDestroy();
 			if (wasTop && Top != null)
 			{
 				Top.OnRestart();
@@ -169,10 +167,21 @@ namespace Android.Host
 			var turned = Top;
 			if (turned?.GetType().GetCustomAttribute<ActivityAttribute>()?.ScreenOrientation != ScreenOrientation.Unspecified)
 				return;
-			activities.Remove(turned);
-			dialogs.RemoveAll(dialog => dialog.Owner == turned);
-			turned.OnDestroy();
+			Destroy(turned);
 			Start(turned.GetType(), null);
+		}
+
+		/// <summary>
+		/// Takes a running activity off the stack with its dialogs and destroys it; false when it was
+		/// not running.
+		/// </summary>
+		bool Destroy(Activity activity)
+		{
+			if (!activities.Remove(activity))
+				return false;
+			dialogs.RemoveAll(dialog => dialog.Owner == activity);
+			activity.OnDestroy();
+			return true;
 		}
 
 		internal void Show(Dialog dialog)
