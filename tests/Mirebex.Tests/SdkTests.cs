@@ -67,7 +67,8 @@ namespace Mirebex.Tests
 
 			Assert.False(response.WasSuccessful);
 			Assert.Equal(Constants.FriendlyErrorMessage, response.Description);
-			Assert.True(clock.Elapsed >= TimeSpan.FromSeconds(6), "three attempts, each followed by a 2 second pause");
+			// Timers may fire a few milliseconds early, so the bound sits between two pauses (4 s) and three (6 s).
+			Assert.True(clock.Elapsed >= TimeSpan.FromSeconds(5.5), "three attempts, each followed by a 2 second pause");
 		}
 
 		[Fact]
