@@ -15,13 +15,13 @@ namespace Mirebex.BusinessLogic
         /// </summary>
         private static readonly Lazy<Guid> UniqueDeviceValue = new Lazy<Guid>(() =>
         {
-            if (string.IsNullOrWhiteSpace(DeviceSettings.Instance["UniqueDeviceId"]))
+            if (string.IsNullOrWhiteSpace(DeviceSettings.Instance[DeviceSettings.UniqueDeviceId]))
             {
                 var uniqueDeviceValue = Guid.NewGuid();
-                DeviceSettings.Instance["UniqueDeviceId"] = uniqueDeviceValue.ToString();
+                DeviceSettings.Instance[DeviceSettings.UniqueDeviceId] = uniqueDeviceValue.ToString();
                 return uniqueDeviceValue;
             }
-            return Guid.Parse(DeviceSettings.Instance["UniqueDeviceId"]);
+            return Guid.Parse(DeviceSettings.Instance[DeviceSettings.UniqueDeviceId]);
         });
 
         public static Guid UniqueDeviceId
@@ -53,7 +53,7 @@ namespace Mirebex.BusinessLogic
                                         {
                                             ClientAppId = UniqueDeviceId,
                                             ClientId = Constants.ClientId,
-                                            Version = "1.2",
+                                            Version = Constants.AppVersion,
                                             BrandName = brandName,
                                             DeviceModel = DeviceInfo.DeviceModel,
                                             OSVersion = DeviceInfo.OperatingSystemVersion

@@ -12,7 +12,7 @@ namespace Mirebex.Businesslogic.ResponseTypes
         public Guid ClientId { get; set; }
         public string ClientName { get; set; }
         /// <summary>
-        /// Initialize always sends "1.2" here.
+        /// Initialize always sends Constants.AppVersion ("1.2") here.
         /// </summary>
         public String Version { get; set; }
         public Guid ClientAppId { get; set; }
