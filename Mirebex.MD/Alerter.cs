@@ -7,7 +7,6 @@ namespace Mirebex.MD
 {
 	class Alerter
 	{
-		static EventHandler<DialogClickEventArgs> handler = null;
 		/// <summary>
 		/// Shows a dialog that only its OK button closes, since back and outside taps are disabled.
 		/// </summary>

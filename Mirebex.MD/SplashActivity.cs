@@ -44,7 +44,6 @@ namespace Mirebex.MD
 
 		async void DoInit(){		
 			
-			EventHandler<DialogClickEventArgs> handler = null;
 			// Once initialised, later visits go straight to card entry without calling the service
 			// again.
 			if (!InitializationController.Initialized)
@@ -63,9 +62,7 @@ namespace Mirebex.MD
 						// Back and outside taps would close the dialog without going on to card entry.
 						alert.SetCancelable(false);
 
-						if(handler == null)
-							handler = new EventHandler<DialogClickEventArgs>(OnUpgradeConfirmed);
-						alert.SetButton("Ok", handler); 
+						alert.SetButton("Ok", OnUpgradeConfirmed);
 
 						alert.Show();
 						// Returning here holds card entry until the upgrade dialog's Ok button
